@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Diagnostics;
 using System.IO;
@@ -24,6 +25,7 @@ namespace Tiger.Client.Update
             foreach (Process item in processes)
             {
                 item.Kill();
+                item.WaitForExit();
             }
 
             string zipFullPath = Path.Combine(fullDirPath, processName + ".zip");
@@ -41,42 +43,56 @@ namespace Tiger.Client.Update
 
         private void updateApp(object obj)
         {
-            string zipFile = obj.ToString();
-            string extractPath = Path.Combine(Directory.GetCurrentDirectory(), "NewVersion");
-            if (Directory.Exists(extractPath))
+            try
             {
-                Directory.Delete(extractPath, true);
-            }
-            ZipFile.ExtractToDirectory(zipFile, extractPath);//解压文件包
+                string zipFile = obj.ToString();
+                string extractPath = Path.Combine(Directory.GetCurrentDirectory(), "NewVersion");
+                if (Directory.Exists(extractPath))
+                {
+                    Directory.Delete(extractPath, true);
+                }
+                ZipFile.ExtractToDirectory(zipFile, extractPath);//解压文件包
 
-            this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new ThreadStart(() =>
-            {
-                pbar.Maximum = Directory.GetFiles(extractPath).Length;//总长度
-            }));
-
-            //直接覆盖文件，防止进程卡死问题
-            foreach (var item in Directory.GetFiles(extractPath))
-            {
                 this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new ThreadStart(() =>
                 {
-                    pbar.Value += 1;//赋值长度
-                    tbFileName.Text = Path.GetFileName(item);
+                    pbar.Maximum = Directory.GetFiles(extractPath, "*", SearchOption.AllDirectories).Length;//总长度
                 }));
-                File.Copy(item, Path.Combine(Directory.GetCurrentDirectory(), Path.GetFileName(item)), true);
-                Thread.Sleep(100);
-            }
 
-            //移除压缩文件
-            File.Delete(zipFile);
-            //移除临时文件夹
-            DirectoryInfo directory = new DirectoryInfo(extractPath);
-            directory.Delete(true);
-            //启动主程序
-            Process.Start("Tiger.Client.exe");
-            this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new ThreadStart(() =>
+                //直接覆盖文件，防止进程卡死问题
+                foreach (var item in Directory.GetFiles(extractPath, "*", SearchOption.AllDirectories))
+                {
+                    this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new ThreadStart(() =>
+                    {
+                        pbar.Value += 1;//赋值长度
+                        tbFileName.Text = Path.GetFileName(item);
+                    }));
+                    string targetFile = Path.Combine(Directory.GetCurrentDirectory(), item.Substring(extractPath.Length + 1));
+                    Directory.CreateDirectory(Path.GetDirectoryName(targetFile));
+                    File.Copy(item, targetFile, true);
+                    Thread.Sleep(100);
+                }
+
+                //移除压缩文件
+                File.Delete(zipFile);
+                //移除临时文件夹
+                DirectoryInfo directory = new DirectoryInfo(extractPath);
+                directory.Delete(true);
+                //启动主程序
+                Process.Start("Tiger.Client.exe");
+                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new ThreadStart(() =>
+                {
+                    this.Close();
+                }));
+            }
+            catch (Exception ex)
             {
-                this.Close();
-            }));
+                //更新出错时提示后关闭
+                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new ThreadStart(() =>
+                {
+                    MessageBox.Show("升级失败！" + ex.Message);
+                    this.Close();
+                }));
+            }
         }
     }
 }
