@@ -52,14 +52,15 @@ namespace Tiger.Client.Update
                     Directory.Delete(extractPath, true);
                 }
                 ZipFile.ExtractToDirectory(zipFile, extractPath);//解压文件包
+                string[] files = Directory.GetFiles(extractPath, "*", SearchOption.AllDirectories);
 
                 this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new ThreadStart(() =>
                 {
-                    pbar.Maximum = Directory.GetFiles(extractPath, "*", SearchOption.AllDirectories).Length;//总长度
+                    pbar.Maximum = files.Length;//总长度
                 }));
 
                 //直接覆盖文件，防止进程卡死问题
-                foreach (var item in Directory.GetFiles(extractPath, "*", SearchOption.AllDirectories))
+                foreach (var item in files)
                 {
                     this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new ThreadStart(() =>
                     {
